@@ -7,8 +7,6 @@ using Photon.Pun;
 using UnityEngine;
 using Zorro.Core;
 using ItemSpawner;
-using static Unity.IO.LowLevel.Unsafe.AsyncReadManagerMetrics;
-using Unity.Collections;
 
 namespace ItemSpawner
 {
