@@ -17,25 +17,21 @@ public static class Example
         for (string line; (line = Console.ReadLine()) != null;) Console.Write(Do(line));
     }
 
-    private static readonly (string name, string displayName, bool backpack)[] items =
-    {
-        ("Apple", "Apple", false), ("Rope", "Rope", false), ("Lantern", "Lantern", false),
-        ("Backpack", "Backpack", true), ("Fannypack", "Fannypack", true),
-        ("Skull", "Skull", false), ("GoldenGrapplingHook", "Golden Grappling Hook", false),
-        ("ScoutsHonor", "Scouts Honor", false), ("Pawn", "Pawn", false), ("Pawn 1", "Pawn", false),
-    };
+    /// <summary>A " 1" suffix makes a duplicate of the item before it; a "pack" is backpack-type.</summary>
+    private static readonly string[] items =
+        { "Apple", "Rope", "Lantern", "Backpack", "Fannypack", "Skull", "GoldenGrapplingHook", "ScoutsHonor", "Pawn", "Pawn 1" };
 
     public static Plugin Load(params string[] names)
     {
         if (ItemDatabase.Instance.Objects.Count == 0)
-            foreach (var (name, displayName, backpack) in items)
+            foreach (string name in items)
             {
                 var prefab = new GameObject(name);
                 Item item = prefab.AddComponent<Item>();
                 item.itemID = (ushort)ItemDatabase.Instance.Objects.Count;
-                item.displayName = displayName;
+                item.displayName = name.Replace(" 1", "");
                 item.icon = new Texture2D(32, 32) { name = name + " icon" };
-                if (backpack) prefab.AddComponent<Backpack>();
+                if (name.EndsWith("pack")) prefab.AddComponent<Backpack>();
                 ItemDatabase.Instance.Objects.Add(item);
             }
         foreach (string name in names) new GameObject(name).AddComponent<Character>();

@@ -32,10 +32,8 @@ public class LootData : MonoBehaviour { }
 public class ItemInstanceData
 {
     public Guid guid;
-    private readonly Dictionary<DataEntryKey, object> entries = new Dictionary<DataEntryKey, object>();
+    internal readonly Dictionary<DataEntryKey, object> entries = new Dictionary<DataEntryKey, object>();
     public ItemInstanceData(Guid guid) { this.guid = guid; }
-
-    public void RegisterEntry(DataEntryKey key, object entry) => entries[key] = entry;
 
     public bool TryGetDataEntry<T>(DataEntryKey key, out T entry)
     {
@@ -72,10 +70,7 @@ public class Player
     public ItemSlot backpackSlot = new ItemSlot();
     public ItemSlot tempFullSlot = new ItemSlot();
 
-    /// <summary>
-    /// A backpack-type item goes into the empty backpack slot with 3 inner slots, any other into
-    /// the first free item slot.
-    /// </summary>
+    /// <summary>A backpack-type item goes into an empty backpack slot, any other into a free item slot.</summary>
     public bool AddItem(ushort itemID, ItemInstanceData instanceData, out ItemSlot slot)
     {
         Item item = ItemDatabase.Instance.Objects.First(i => i.itemID == itemID);
@@ -83,7 +78,7 @@ public class Player
         if (item.GetComponent<Backpack>() != null)
         {
             slot = backpackSlot.IsEmpty() ? backpackSlot : null;
-            instanceData.RegisterEntry(DataEntryKey.BackpackData, new BackpackData());
+            instanceData.entries[DataEntryKey.BackpackData] = new BackpackData();
         }
         else
             slot = itemSlots.FirstOrDefault(s => s.IsEmpty());

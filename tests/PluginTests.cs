@@ -30,6 +30,7 @@ public class PluginTests
         return Character.AllCharacters.ToArray();
     }
 
+    private static void Do(params string[] lines) => Array.ForEach(lines, line => Example.Do(line));
     private static Item Prefab(string name) => ItemDatabase.Instance.Objects.First(i => i.name == name);
     private static int Carried(Character character) => character.player.AllSlots().Count(s => !s.IsEmpty());
     private static string Pool() => string.Join(",", spawningRandomItemPool.Select(i => i.name));
@@ -52,13 +53,13 @@ public class PluginTests
     public void OnlyTheMasterOfALobbyHostedHereHandsOutItems()
     {
         Character ann = Load("", "Ann")[0];
-        Example.Do("host");
+        Do("host");
         Assert.True(LastHostedThisLobby);
-        Example.Do("wait 31");
+        Do("wait 31");
         Assert.Equal(1, Carried(ann));
-        Example.Do("join");
+        Do("join");
         Assert.False(LastHostedThisLobby);
-        Example.Do("wait 60");
+        Do("wait 60");
         Assert.Equal(1, Carried(ann));
     }
 
@@ -66,11 +67,9 @@ public class PluginTests
     public void EachLivingCharacterGetsOneItemEachInterval()
     {
         Character[] players = Load("", "Ann", "Bob", "Cid");
-        Example.Do("host");
-        Example.Do("dead Cid");
-        Example.Do("wait 29");
+        Do("host", "dead Cid", "wait 29");
         Assert.Equal(new[] { 0, 0, 0 }, players.Select(Carried));
-        Example.Do("wait 2");
+        Do("wait 2");
         Assert.Equal(new[] { 1, 1, 0 }, players.Select(Carried));
     }
 
@@ -78,8 +77,7 @@ public class PluginTests
     public void SpawnItemsOffGivesNothing()
     {
         Character ann = Load("SpawnItems = False\n", "Ann")[0];
-        Example.Do("host");
-        Example.Do("wait 31");
+        Do("host", "wait 31");
         Assert.Equal(0, Carried(ann));
     }
 
@@ -87,8 +85,7 @@ public class PluginTests
     public void SameItemForAllDrawsOnceForEverybody()
     {
         Character[] players = Load("SameItemForAll = True\n", "Ann", "Bob", "Cid", "Dan");
-        Example.Do("host");
-        Example.Do("wait 31");
+        Do("host", "wait 31");
         Assert.Single(players.Select(p => string.Join(",", p.player.AllSlots())).Distinct());
     }
 
@@ -96,7 +93,7 @@ public class PluginTests
     public void PlacementFillsSlotsThenBackpackThenHand()
     {
         Character[] players = Load("AddToBackpackAndFannypack = True\nSpawnInHandMode = SpawnInHandLast\n", "Ann", "Bob");
-        Example.Do("host");
+        Do("host");
         Player ann = players[0].player, bob = players[1].player;
         for (int i = 0; i < 3; i++) Spawn(Prefab("Apple"), players[0]);
         Assert.Equal("Apple,Apple,Apple", string.Join(",", ann.itemSlots));
@@ -123,12 +120,11 @@ public class PluginTests
     public void ChangingTheIntervalRestartsTheCount()
     {
         Character ann = Load("", "Ann")[0];
-        Example.Do("host");
-        Example.Do("wait 25");
+        Do("host", "wait 25");
         Plugin.SpawnIntervalSeconds = 10;
-        Example.Do("wait 9");
+        Do("wait 9");
         Assert.Equal(0, Carried(ann));
-        Example.Do("wait 2");
+        Do("wait 2");
         Assert.Equal(1, Carried(ann));
     }
 
@@ -136,16 +132,15 @@ public class PluginTests
     public void ToggleKeyShowsTheWindowAndClicksWriteTheConfig()
     {
         Load("");
-        Example.Do("wait 1");
+        Do("wait 1");
         Assert.Empty(GUI.Drawn);
-        Example.Do("press F1");
+        Do("press F1");
         Assert.Contains("== RandomItemGenerating v1.1.4 ==", GUI.Drawn);
-        Example.Do("click -5 seconds");
-        Example.Do("click SpawnInHandMode: Off");
+        Do("click -5 seconds", "click SpawnInHandMode: Off");
         string file = File.ReadAllText(cfg);
         Assert.Contains("SpawnTimerSeconds = 25", file);
         Assert.Contains("SpawnInHandMode = SpawnInHandLast", file);
-        Example.Do("press F1");
+        Do("press F1");
         Assert.Empty(GUI.Drawn);
     }
 
@@ -153,13 +148,11 @@ public class PluginTests
     public void PoolLeavesOutDuplicatesProblematicAndDisabledItems()
     {
         Load("");
-        Example.Do("press F1");
+        Do("press F1");
         Assert.Equal("Apple,Rope,Lantern,Backpack,Fannypack,Pawn", Pool());
-        Example.Do("click Filter&DisableUnusedDuplicateItems");
-        Example.Do("click ExlcudeProblematicItems");
+        Do("click Filter&DisableUnusedDuplicateItems", "click ExlcudeProblematicItems");
         Assert.Equal("Apple,Rope,Lantern,Backpack,Fannypack,GoldenGrapplingHook,Pawn,Pawn 1", Pool());
-        Example.Do("click Apple");
-        Example.Do("click Skull");
+        Do("click Apple", "click Skull");
         Assert.Equal("Rope,Lantern,Backpack,Fannypack,Skull,GoldenGrapplingHook,Pawn,Pawn 1", Pool());
         Assert.Contains("DisabledItems = ScoutsHonor;Cheat Compass 1;Cheat Compass;Warp Compass;ScoutmasterSoul;RitualDagger;Passport;ClimbingChalk;Apple", File.ReadAllText(cfg));
     }
@@ -168,11 +161,9 @@ public class PluginTests
     public void IconsAreCachedOnceOnTheFirstRoom()
     {
         Load("");
-        Example.Do("press F1");
+        Do("press F1");
         Assert.Contains("[x] Apple", GUI.Drawn);
-        Example.Do("host");
-        Example.Do("join");
-        Example.Do("wait 1");
+        Do("host", "join", "wait 1");
         Assert.Contains("[x] <Apple icon> Apple", GUI.Drawn);
         Assert.Single(Regex.Matches(log.ToString(), "Alright Cached Icons"));
     }

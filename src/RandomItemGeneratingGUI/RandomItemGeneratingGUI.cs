@@ -13,7 +13,7 @@ public class RandomItemGeneratingGUI : MonoBehaviour
 {
     public static RandomItemGeneratingGUI Instance { get; private set; }
     public static Item[] spawningRandomItemPool = new Item[0];
-    /// <summary>The interval the spawner counts with. A different configured value restarts the count.</summary>
+    /// <summary>The interval the spawner counts with.</summary>
     public static int guiSettingSpawnIntervalOld;
     public bool cacheNextNotOnTitle = true;
 
@@ -41,10 +41,7 @@ public class RandomItemGeneratingGUI : MonoBehaviour
         foreach (Item item in ItemSpawner.ItemSpawner.randomItemPool) icons[item] = item.icon;
     }
 
-    /// <summary>
-    /// The pool less duplicates (a display name an earlier item already has), the problematic items
-    /// and every name in DisabledItems, each as its setting says.
-    /// </summary>
+    /// <summary>Leaves out duplicates (a display name an earlier item has), problematic and disabled items.</summary>
     public static void RebuildPool()
     {
         string[] disabled = Plugin.disabledItems.Split(';');
