@@ -46,8 +46,8 @@ namespace BepInEx.Configuration
             foreach (string line in File.Exists(path) ? File.ReadAllLines(path) : new string[0])
             {
                 if (line.StartsWith("[")) section = line.Trim('[', ']', ' ');
-                else if (line.Contains('=') && !line.StartsWith("#"))
-                    values[(section, line.Split('=')[0].Trim())] = line.Substring(line.IndexOf('=') + 1).Trim();
+                else if (line.IndexOf('=') is int equals and >= 0 && !line.StartsWith("#"))
+                    values[(section, line.Substring(0, equals).Trim())] = line.Substring(equals + 1).Trim();
             }
         }
 

@@ -80,9 +80,9 @@ public class RandomItemGeneratingGUI : MonoBehaviour
 
         GUILayout.Label("Items in the pool:");
         itemScroll = GUILayout.BeginScrollView(itemScroll);
+        List<string> disabled = Plugin.disabledItems.Split(';').Where(name => name != "").ToList();
         foreach (Item item in ItemSpawner.ItemSpawner.randomItemPool)
         {
-            List<string> disabled = Plugin.disabledItems.Split(';').Where(name => name != "").ToList();
             bool enabled = !disabled.Contains(item.name);
             icons.TryGetValue(item, out Texture2D icon);
             if (GUILayout.Toggle(enabled, new GUIContent(item.name, icon)) == enabled) continue;
