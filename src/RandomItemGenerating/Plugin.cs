@@ -7,7 +7,6 @@ using HarmonyLib;
 using UnityEngine;
 using ItemSpawner;
 using Photon.Pun;
-using System.Net.Mail;
 using Zorro.Core;
 using Photon.Realtime;
 
@@ -16,7 +15,7 @@ namespace RandomItemGenerating;
 /// <summary>
 /// The plugin GUID must stay equal to Id, which also names the Harmony instance.
 /// </summary>
-[BepInPlugin("com.Zalnevo.RandomItemGenerating", "RandomItemGenerating", "1.1.4")]
+[BepInPlugin(Id, "RandomItemGenerating", "1.1.4")]
 public class Plugin : BaseUnityPlugin
 {
     private ConfigEntry<bool> configSpawnItems;
@@ -36,7 +35,7 @@ public class Plugin : BaseUnityPlugin
     public const string Id = "com.Zalnevo.RandomItemGenerating";
 
     /// <summary>
-    /// ItemSpawner casts this to int: values below 2 fill free slots with AddItem, And3ItemSlots
+    /// ItemSpawner compares this with And3ItemSlots: values below it fill free slots with AddItem, And3ItemSlots
     /// spawns into the hand instead. Any value but Off also allows the hand as a last fallback.
     /// </summary>
     public enum SpawnInHandMode
@@ -92,7 +91,7 @@ public class Plugin : BaseUnityPlugin
     public static string Name { get; } = "RandomItemGenerating";
     public static string Version { get; } = "1.1.4";
 
-    internal static new ManualLogSource Log { get; private set; } = null!;
+    internal static ManualLogSource Log { get; private set; } = null!;
     public static Plugin Instance { get; private set; }
 
     private void Awake()
@@ -117,12 +116,12 @@ public class Plugin : BaseUnityPlugin
         configAddToBackpackNext = Config.Bind("General", "AddToBackpackAndFannypack", false, "If true, Items will also spawn in empty backpack or fannypack slots");
         // Semicolon-separated list of item names.
         configDisabledItems = Config.Bind("General", "DisabledItems", "ScoutsHonor;Skull;Cheat Compass 1;Cheat Compass;Warp Compass;ScoutmasterSoul;RitualDagger;Passport;ClimbingChalk", "A list of all the items that are disabled");
-        configSpawnInHandMode = base.Config.Bind("General", "SpawnInHandMode", SpawnInHandMode.Off, "Off, Spawn In Hand for Tempslot, And 3 item slots");
+        configSpawnInHandMode = Config.Bind("General", "SpawnInHandMode", SpawnInHandMode.Off, "Off, Spawn In Hand for Tempslot, And 3 item slots");
 
         // Set only after every Bind above, so the property wrappers never see a null entry.
         Instance = this;
 
-        Log = base.Logger;
+        Log = Logger;
         Log.LogInfo($"Plugin {Name} is loaded!");
 
         // One persistent host for the spawner and the GUI, so the spawn coroutine keeps running
@@ -136,7 +135,7 @@ public class Plugin : BaseUnityPlugin
         // Registers every [HarmonyPatch] class in this assembly, including the room patches.
         harmony.PatchAll();
 
-        // TEST: check if GoFromMainMenu patch registered
+        // Logs whether a GoFromMainMenu patch is registered.
         var mainMenuPatch = AccessTools.Method(typeof(GoToAirport), "GoFromMainMenu");
         Log.LogWarning($"GoFromMainMenu found: {mainMenuPatch != null}");
         var mainMenuPatches = mainMenuPatch != null ? Harmony.GetPatchInfo(mainMenuPatch) : null;
