@@ -27,8 +27,6 @@ public class ItemDatabase
 
 public class Backpack : MonoBehaviour { }
 
-public class LootData : MonoBehaviour { }
-
 public class ItemInstanceData
 {
     public Guid guid;

@@ -6,7 +6,6 @@ using HarmonyLib;
 using Photon.Pun;
 using UnityEngine;
 using Zorro.Core;
-using ItemSpawner;
 
 namespace ItemSpawner
 {
@@ -79,25 +78,23 @@ namespace ItemSpawner
         {
             try
             {
-                Item itemToSpawn = new Item();
+                Item itemToSpawn = null;
                 // An empty pool means this cycle gives nothing.
                 if (RandomItemGeneratingGUI.RandomItemGeneratingGUI.spawningRandomItemPool.Length > 0)
                 {
-                    int randomIndex = 0;
                     // Dead or passed-out players are still listed here. Spawn skips them.
-                    List<Character> alivePlayers = Character.AllCharacters.Where(plr => plr != null && plr.gameObject.activeSelf).ToList();
+                    List<Character> activePlayers = Character.AllCharacters.Where(plr => plr != null && plr.gameObject.activeSelf).ToList();
 
-                    for (int i = 0; i < alivePlayers.Count; i++)
+                    for (int i = 0; i < activePlayers.Count; i++)
                     {
                         // With sameItemForAll, only the first player triggers a draw and everyone
                         // else reuses it. Next's upper bound is exclusive, so the index stays in
                         // range.
                         if (i == 0 || !RandomItemGenerating.Plugin.sameItemForAll)
                         {
-                            randomIndex = random.Next(0, RandomItemGeneratingGUI.RandomItemGeneratingGUI.spawningRandomItemPool.Length);
-                            itemToSpawn = RandomItemGeneratingGUI.RandomItemGeneratingGUI.spawningRandomItemPool[randomIndex];
+                            itemToSpawn = RandomItemGeneratingGUI.RandomItemGeneratingGUI.spawningRandomItemPool[random.Next(0, RandomItemGeneratingGUI.RandomItemGeneratingGUI.spawningRandomItemPool.Length)];
                         }
-                        Spawn(itemToSpawn, alivePlayers[i]);
+                        Spawn(itemToSpawn, activePlayers[i]);
                     }
                 }
             }
@@ -115,7 +112,6 @@ namespace ItemSpawner
         {
             // Returns silently, so the player simply misses this cycle.
             if (!PhotonNetwork.IsConnected || (Character.localCharacter == null) || player.data.dead || player.data.fullyPassedOut) return;
-            LootData thisitem = item.GetComponent<LootData>();
             try
             {
                 // Backpack items go only to an empty backpack slot. Otherwise nothing is given.
@@ -133,7 +129,7 @@ namespace ItemSpawner
                     {
                         if (player.player.itemSlots[i].IsEmpty())
                         {
-                            if ((int)RandomItemGenerating.Plugin.configSpawnInHandMode.Value < 2){
+                            if (RandomItemGenerating.Plugin.configSpawnInHandMode.Value < RandomItemGenerating.Plugin.SpawnInHandMode.And3ItemSlots){
                             player.player.AddItem(item.itemID, null, out var _);
                             }
                             else{
