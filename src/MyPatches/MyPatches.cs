@@ -25,7 +25,7 @@ public static class JoinRoomPatch
 public static class CreateRoomPatch
 {
     [HarmonyPostfix]
-    public static void PostFix(bool __result)
+    public static void Postfix(bool __result)
     {
         ItemSpawner.ItemSpawner.LastHostedThisLobby = true;
         CheckIfNeedCacheClass.CheckIfNeedCache();
