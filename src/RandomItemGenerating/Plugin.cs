@@ -35,7 +35,7 @@ public class Plugin : BaseUnityPlugin
     public const string Id = "com.Zalnevo.RandomItemGenerating";
 
     /// <summary>
-    /// ItemSpawner compares this with And3ItemSlots: values below it fill free slots with AddItem, And3ItemSlots
+    /// In ItemSpawner, values below And3ItemSlots fill free slots with AddItem; And3ItemSlots
     /// spawns into the hand instead. Any value but Off also allows the hand as a last fallback.
     /// </summary>
     public enum SpawnInHandMode
